@@ -66,9 +66,9 @@ namespace GENIUS_TOOLS_Purge
         {
             ResourceDictionary rsd = new ResourceDictionary();
             rsd.Source = new Uri("Styles\\blue.xaml", UriKind.Relative);
-            Application.Current.Resources.MergedDictionaries.Remove(rsd);
+            Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(d => d.Source == rsd.Source));
             rsd.Source = new Uri("Styles\\black.xaml", UriKind.Relative);
-            Application.Current.Resources.MergedDictionaries.Remove(rsd);
+            Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(d => d.Source == rsd.Source));
             // The theme named by the Layout setting is merged before InitializeComponent so its
             // styles resolve when the XAML loads.
             rsd.Source = new Uri("Styles\\" + Properties.Settings.Default.Layout + ".xaml", UriKind.Relative);
@@ -271,24 +271,25 @@ namespace GENIUS_TOOLS_Purge
                 foreach (string file in dirs)
                 {
                     folder_count++;
-                    if (!file.ToLower().Contains("$recycle.bin") && !file.StartsWith("."))
+                    if (!file.ToLower().Contains("$recycle.bin") && !Path.GetFileName(file).StartsWith("."))
                     {
                         TreeViewItem foldertv = new TreeViewItem();
                         var sp = buildSP(file.Substring(file.LastIndexOf("\\") + 1), images["gt_directory"], Colors.Black);
                         foldertv.Header = sp;
                         foldertv.Name = "node" + (glob_nr++).ToString();
+                        int ret = 0;
                         if (submenus)
                         {
-                            int ret = addTreeFolder(ref foldertv, file, ref images, submenus, deep + 1);
+                            ret = addTreeFolder(ref foldertv, file, ref images, submenus, deep + 1);
                             if (ret == -1)
                                 return -1;
                             count += ret;
                         }
                         // In the candidates-only view (a null IsChecked counts as checked), a
-                        // subfolder node is dropped while count is still zero. Without the
-                        // subfolder scan count is always zero here, so subfolders appear only in
+                        // subfolder node is dropped when its own scan found no candidates. Without
+                        // the subfolder scan ret is always zero here, so subfolders appear only in
                         // the other views.
-                        if (count <= 0 && show_delete_candidates_tb.IsChecked != false)
+                        if (ret <= 0 && show_delete_candidates_tb.IsChecked != false)
                         {
                             continue;
                         }
