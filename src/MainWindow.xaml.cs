@@ -1070,7 +1070,8 @@ namespace GENIUS_TOOLS_Purge
             fbd.SelectedPath = folder_tb.Text;
             if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                fillFolder(fbd.SelectedPath, (bool)folder_subfolder_cb.IsChecked);
+                folder_tb.Text = fbd.SelectedPath;
+                Renew_Click(sender, e);
             }
         }
 
@@ -1433,7 +1434,7 @@ namespace GENIUS_TOOLS_Purge
             // Return in the folder or extension boxes rescans.
             if (e.Key == Key.Return)
             {
-                fillFolder(folder_tb.Text, (bool)folder_subfolder_cb.IsChecked);
+                Renew_Click(sender, e);
             }
         }
 
