@@ -1638,12 +1638,12 @@ namespace GENIUS_TOOLS_Purge
                 }
 
                 { // check for update from server
+                    WebClient myWebClient = new WebClient();
                     try
                     {
                         var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
 
-                        WebClient myWebClient = new WebClient();
                         System.Collections.Specialized.NameValueCollection vals = new System.Collections.Specialized.NameValueCollection();
                         vals.Add("id", id);
                         vals.Add("version", version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString());
@@ -1699,11 +1699,14 @@ namespace GENIUS_TOOLS_Purge
                                 }
                             }
                         }
-                        myWebClient.Dispose();
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                    }
+                    finally
+                    {
+                        myWebClient.Dispose();
                     }
 
                     if (new_available)
