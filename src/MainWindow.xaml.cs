@@ -355,7 +355,7 @@ namespace GENIUS_TOOLS_Purge
                 // A single letter such as "D" is retried as the drive root "D:\".
                 if (folder.Length == 1)
                 {
-                    addTreeFolder(ref tv_folder, folder + ":\\", ref images, submenus, deep);
+                    count += addTreeFolder(ref tv_folder, folder + ":\\", ref images, submenus, deep);
                 }
                 else
                 {
@@ -1340,12 +1340,14 @@ namespace GENIUS_TOOLS_Purge
         }
         private void show_all_Click(object sender, RoutedEventArgs e)
         {
-            ((TreeViewItem)folder_tv.Items[0]).ExpandSubtree();
+            if (!folder_tv.Items.IsEmpty)
+                ((TreeViewItem)folder_tv.Items[0]).ExpandSubtree();
         }
         private void show_none_Click(object sender, RoutedEventArgs e)
         {
             
-            CollapseRecursive((TreeViewItem)folder_tv.Items[0]);
+            if (!folder_tv.Items.IsEmpty)
+                CollapseRecursive((TreeViewItem)folder_tv.Items[0]);
         }
 
         public void WriteResourceToFile(string resourceName, string fileName)
