@@ -1646,9 +1646,6 @@ namespace GENIUS_TOOLS_Purge
                         var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
 
-                        System.Collections.Specialized.NameValueCollection vals = new System.Collections.Specialized.NameValueCollection();
-                        vals.Add("id", id);
-                        vals.Add("version", version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString());
                         byte[] response = myWebClient.DownloadData("http://updates.example/purgeUpdate.php?id=" + id + "&version=" + version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString());
                         string responseString = Encoding.UTF8.GetString(response);
                         Console.WriteLine(responseString);
