@@ -1649,23 +1649,23 @@ namespace GENIUS_TOOLS_Purge
                         byte[] response = myWebClient.DownloadData("http://updates.example/purgeUpdate.php?id=" + id + "&version=" + version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString());
                         string responseString = Encoding.UTF8.GetString(response);
                         Console.WriteLine(responseString);
-                        var brackets = responseString.Split('.');
+                        var version_parts = responseString.Split('.');
                         // 1.55.7.255
                         int num;
                         // The reply is expected as "Major.Minor.Build.Revision". Only when major,
                         // minor and build equal the running version and the reply's revision is
                         // higher does new_available become true.
-                        if (brackets.Length >= 4 && Int32.TryParse(brackets[0], out num) && version.Major == num)
+                        if (version_parts.Length >= 4 && Int32.TryParse(version_parts[0], out num) && version.Major == num)
                         {
-                            if (Int32.TryParse(brackets[1], out num))
+                            if (Int32.TryParse(version_parts[1], out num))
                             {
                                 if (version.Minor == num)
                                 {
-                                    if (Int32.TryParse(brackets[2], out num))
+                                    if (Int32.TryParse(version_parts[2], out num))
                                     {
                                         if (version.Build == num)
                                         {
-                                            if (Int32.TryParse(brackets[3], out num))
+                                            if (Int32.TryParse(version_parts[3], out num))
                                             {
                                                 if (version.Revision < num)
                                                 {
