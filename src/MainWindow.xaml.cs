@@ -1187,12 +1187,12 @@ namespace GENIUS_TOOLS_Purge
             }
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GALRORA\\";
             var path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GALRORA\\GENIUS_TOOLS_Purge.exe";
-            var destination = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), AppDomain.CurrentDomain.FriendlyName);
+            var source = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), AppDomain.CurrentDomain.FriendlyName);
             path = path.Replace(@"file:\", "");
-            destination = destination.Replace(@"file:\", "");
-            if (destination.ElementAt(1) != ':')
+            source = source.Replace(@"file:\", "");
+            if (source.ElementAt(1) != ':')
             {
-                destination = @"\\" + destination;
+                source = @"\\" + source;
             }
 
             try
@@ -1211,7 +1211,7 @@ namespace GENIUS_TOOLS_Purge
                 // The running exe is copied into the application data folder, overwriting any
                 // earlier copy. The menu entry points at that copy, so it does not depend on where
                 // the tool was started from.
-                File.Copy(destination, path, true);
+                File.Copy(source, path, true);
                 RegistryKey rk = null;
                 RegistryKey rk2 = null;
                 try
@@ -1268,7 +1268,7 @@ namespace GENIUS_TOOLS_Purge
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Failure at the installation on the RMB. \nTry to write " + destination + " to " + path, Properties.Resources.Information);
+                MessageBox.Show("Failure at the installation on the RMB. \nTry to write " + source + " to " + path, Properties.Resources.Information);
                 MessageBox.Show(ex.Message, Properties.Resources.Information);
             }
         }
