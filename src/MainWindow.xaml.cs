@@ -1155,7 +1155,7 @@ namespace GENIUS_TOOLS_Purge
             string key = @"Software\Classes\Folder\shell\gt_purge";
             string key2 = @"Software\Classes\Folder\shell\gt_purge\command";
 
-            bool brokenReg_once = false;
+            bool was_installed = false;
             // prevent an error with the installation shell\gt_purge gets edited by user
             try
             {
@@ -1167,20 +1167,20 @@ namespace GENIUS_TOOLS_Purge
                 {
                     rk.Close();
                     Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(key2);
-                    brokenReg_once = true;
+                    was_installed = true;
                 }
                 rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key);
                 if (rk != null)
                 {
                     rk.Close();
                     Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(key);
-                    brokenReg_once = true;
+                    was_installed = true;
                 }
             }catch (Exception ex)
             {
                 MessageBox.Show(this, ex.ToString());
             }
-            if(brokenReg_once && !push_install)
+            if(was_installed && !push_install)
             {
                 MessageBox.Show(this, Properties.Resources.UninstalledFromRMBMenu);
                 return;
