@@ -788,7 +788,7 @@ namespace GENIUS_TOOLS_Purge
             }
         }
 
-        public void fillFolder2(string folder, bool submenus = false)
+        public void fillFolderNow(string folder, bool submenus = false)
         {
             folder_tb.Text = folder;
             // Shell namespace paths starting with "::" are not file system folders and cannot be
@@ -884,7 +884,7 @@ namespace GENIUS_TOOLS_Purge
             // The overlay is made visible first, and the scan is deferred to ContextIdle. This
             // lets the overlay render before the synchronous scan blocks the UI thread.
             folder_block.Visibility = Visibility.Visible;
-            this.Dispatcher.BeginInvoke((Action)(() => { fillFolder2(folder, submenus); }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+            this.Dispatcher.BeginInvoke((Action)(() => { fillFolderNow(folder, submenus); }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
         }
 
         private void myScrollViewer_ScrollChanged(Object obj, ScrollChangedEventArgs args)
