@@ -1424,7 +1424,7 @@ namespace GENIUS_TOOLS_Purge
         }
         private void lang_en_Click(object sender, RoutedEventArgs e)
         {
-            System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en"); ;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
             Properties.Settings.Default.language = "en";
             var mWin = new MainWindow(new string[] { folder_tb.Text });
             Close();
